@@ -333,7 +333,7 @@ namespace TorneBex.DJTool
                     testpaper.Tag = openFileDialog1.SafeFileName.Substring(0, openFileDialog1.SafeFileName.LastIndexOf("."));
                     testpaper.PaperName = openFileDialog1.SafeFileName.Substring(0, openFileDialog1.SafeFileName.LastIndexOf("."));
                     this.mainContent.WordBrowers.LoadDocument(openFileDialog1.FileName);
-                    testpaper.Path = openFileDialog1.FileName.Substring(0, openFileDialog1.FileName.LastIndexOf("\\"));
+                    testpaper.Path = Path.GetDirectoryName(openFileDialog1.FileName);
                     this.panel1.Visible = false;
                     this.InitTreeRootNode(true);
                 }
@@ -1782,10 +1782,25 @@ namespace TorneBex.DJTool
             {
                 // InsertAfter extends the collapsed range over the new text, so the hyperlink
                 // covers the inserted file name.
-                range.InsertAfter(fileName.Substring(fileName.LastIndexOf("\\") + 1));
+                range.InsertAfter(Path.GetFileName(fileName));
                 mainContent.WordBrowers.document.Hyperlinks.Add(range, fileName, ref missing, ref missing, ref missing, ref missing);
             }
 
+        }
+        /// <summary>
+        /// Opens html/preview.html in Internet Explorer when the paper passes CheckPaper();
+        /// IE_DocumentComplete then hands it the subject list.
+        /// </summary>
+        private void PreviewBtn_Click(object sender, EventArgs e)
+        {
+            if (!CheckPaper())
+            {
+                return;
+            }
+            object missing = Missing.Value;
+            IEClient = new SHDocVw.InternetExplorer();
+            IEClient.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(IE_DocumentComplete);
+            IEClient.Navigate(Application.StartupPath + "/html/preview.html", ref missing, ref missing, ref missing, ref missing);
         }
         /// <summary>
         /// Puts the last serialized subject list into the IE page's JsonInput and clicks it so the
