@@ -266,7 +266,7 @@ namespace Microsoft.Office.Interop.Word
                 pos += r.Text.Length;
                 if (from >= to) continue;
                 string html = r.Image != null ? "<img src=\"file:///" + r.Image.TrimStart('/') + "\">"
-                    : System.Net.WebUtility.HtmlEncode(r.Text.Substring(from, to - from)).Replace("\v", "<br>").Replace("\t", " ");
+                    : r.Text.Substring(from, to - from).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\v", "<br>").Replace("\t", " ");
                 if (r.Underline) html = "<u>" + html + "</u>";
                 if (r.Italic) html = "<i>" + html + "</i>";
                 if (r.Bold) html = "<b>" + html + "</b>";

@@ -55,6 +55,9 @@ namespace Mono.WebKit
             {
                 if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(url));
             };
+            // The control opens about:blank when it is created; Internet Explorer raises no
+            // DocumentCompleted for that.
+            if (address == "about:blank") return;
             if (SynchronizationContext.Current != null) SynchronizationContext.Current.Post(finished, null);
             else finished(null);
         }
