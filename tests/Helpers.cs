@@ -44,6 +44,7 @@ namespace Tests
                 catch (SocketException) { Thread.Sleep(100); }
             }
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:8090", true);
+            log4net.Config.XmlConfigurator.Configure();
         }
 
         private static string FindRepo()
@@ -88,15 +89,15 @@ namespace Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !handled.Contains(f)).ToList())
                 {
+                    handled.Add(form);
                     if (form.GetType().Name == "MessageBoxForm")
                     {
-                        handled.Add(form);
                         Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
                         form.DialogResult = DialogResult.OK;
                     }
-                    else if (OnDialog(form))
+                    else if (!OnDialog(form))
                     {
-                        handled.Add(form);
+                        handled.Remove(form);
                     }
                 }
             };
@@ -145,6 +146,21 @@ namespace Tests
             Pump();
         }
 
+        /// <summary>Runs action on the dialog once the tick that found it has returned.</summary>
+        protected static bool Later(Form form, Action action)
+        {
+            form.BeginInvoke(action);
+            return true;
+        }
+
+        /// <summary>Fills the login dialog and presses 登录.</summary>
+        protected static void Login(Form form, string account, string password)
+        {
+            Find(form, "textBoxAccount").Text = account;
+            Find(form, "textBoxPassword").Text = password;
+            ((Button)Find(form, "buttonLogin")).PerformClick();
+        }
+
         /// <summary>打开word through the program's own file dialog, answered with path.</summary>
         protected void Open(string path)
         {
@@ -172,6 +188,8 @@ namespace Tests
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
             Main.Dispose();
             Pump(100);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
     }
 

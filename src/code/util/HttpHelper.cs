@@ -40,6 +40,8 @@ namespace TorneBex.DJTool.code.util
             requestStream.Close();
             StreamReader streamReader = new StreamReader(webrequest.GetResponse().GetResponseStream());
             String resultHtml = streamReader.ReadToEnd();
+            // Closing the response frees its connection for the next file of the paper.
+            streamReader.Close();
             return resultHtml;
 
         }

@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Word;
+using TorneBex.DJTool;
+using TorneBex.DJTool.forms;
+using Xunit;
+
+namespace Tests
+{
+    public class Mp3Tests : AppTest
+    {
+        public Mp3Tests(ServerFixture server) : base(server) { }
+
+        private Document Document
+        {
+            get { return Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document; }
+        }
+
+        [Fact]
+        public void InsertMp3_SpeaksTheTextLinksTheMp3AndRecognitionCarriesItIntoTheQuestion()
+        {
+            Open(Docx.Paper("参考答案"));
+            int end = Document.Paragraphs[3].Range.End - 1;
+            Document.Application.Selection.SetRange(end, end);
+            OnDialog = form => form is TxtToMp3 && Later(form, () =>
+            {
+                Find(form, "textBoxText").Text = "Listen to the dialogue and choose the answer.";
+                ((Button)Find(form, "buttonCreate")).PerformClick();
+            });
+
+            Click("InsertMP3_Click");
+
+            byte[] mp3 = File.ReadAllBytes(MainForm.fileName);
+            Assert.True(mp3[0] == 'I' && mp3[1] == 'D' || mp3[0] == 0xFF, "not an MP3");
+            double seconds = mp3.Length * 8 / 128000.0;
+            Assert.InRange(seconds, 1.5, 8);
+            Assert.EndsWith(Path.GetFileName(MainForm.fileName) + "\r", Document.Paragraphs[3].Range.Text);
+
+            Click("buttonIdentify_Click");
+            string question = Subjects[0].ListChild[0].subjecthtmlcontent;
+            Assert.Contains("x-shockwave-flash", question);
+            string copy = Directory.GetFiles(Application.StartupPath + "/uploadfile", "*.mp3").Single();
+            Assert.Contains("soundFile=" + copy, question);
+            Assert.Equal(mp3, File.ReadAllBytes(copy));
+        }
+
+        [Fact]
+        public void InsertMp3_AtTheStartOrWithoutText_IsRefused()
+        {
+            Open(Docx.Paper("参考答案"));
+            Document.Application.Selection.SetRange(0, 0);
+            Click("InsertMP3_Click");
+            Assert.Contains("请先把鼠标光标定位到需要插入音频的位置！", Messages);
+
+            bool stayed = false;
+            Document.Application.Selection.SetRange(20, 20);
+            OnDialog = form => form is TxtToMp3 && Later(form, () =>
+            {
+                ((Button)Find(form, "buttonCreate")).PerformClick();
+                stayed = form.Visible;
+                ((Button)Find(form, "buttonCancel")).PerformClick();
+            });
+            string before = Document.Content.Text;
+            Click("InsertMP3_Click");
+
+            Assert.Contains("请输入要转换为音频的文字！", Messages);
+            Assert.True(stayed);
+            Assert.Equal("", MainForm.fileName);
+            Assert.Equal(before, Document.Content.Text);
+        }
+    }
+}
