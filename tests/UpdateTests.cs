@@ -1,0 +1,40 @@
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+    public class UpdateTests : AppTest
+    {
+        public UpdateTests(ServerFixture server) : base(server) { }
+
+        private string[] ShowUpdate()
+        {
+            string[] seen = null;
+            OnDialog = form => form is TorneBex.DJTool.forms.Update && Later(form, () =>
+            {
+                seen = new[] { Find(form, "labelVersion").Text, Find(form, "labelServerVersion").Text, Find(form, "labelMsg").Text, Find(form, "buttonUpdate").Enabled.ToString() };
+                form.Close();
+            });
+            Click("toolStripMenuItemUpdate_Click");
+            return seen;
+        }
+
+        [Fact]
+        public void Update_ComparesThisVersionWithTheServers()
+        {
+            Assert.Equal(new[] { "当前版本：1.0.0.0", "最新版本：1.0.0.0", "当前已是最新版本。", "False" }, ShowUpdate());
+
+            string serverVersion = Path.Combine(Server.Data, "tool", "DJToolSetup.txt");
+            File.WriteAllText(serverVersion, "1.2.0.0");
+            try
+            {
+                Assert.Equal(new[] { "当前版本：1.0.0.0", "最新版本：1.2.0.0", "有新版本，点击【更新】下载安装。", "True" }, ShowUpdate());
+            }
+            finally
+            {
+                File.WriteAllText(serverVersion, "1.0.0.0");
+            }
+        }
+    }
+}
