@@ -56,6 +56,8 @@ namespace Tests
 
         public void Dispose()
         {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             server.Kill();
             Directory.Delete(Data, true);
         }
@@ -186,6 +188,9 @@ namespace Tests
         {
             timer.Stop();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Close();
+            // Modal dialogs that the program closes but never disposes would otherwise be
+            // finalized after the runner has shut the drawing library down.
+            foreach (Form form in handled) form.Dispose();
             Main.Dispose();
             Pump(100);
             GC.Collect();
