@@ -81,7 +81,16 @@ namespace TorneBex.DJTool.forms
                     this.progressBarDownload.Value = 100;
                     Process.Start(setup);
                     this.Close();
-                    this.mainForm.Close();
+                    // Run from the menu, this dialog's own loop is still running here: the
+                    // program then exits once that loop has ended.
+                    if (this.mainForm.InvokeRequired)
+                    {
+                        Application.Exit();
+                        return;
+                    }
+                    Timer exit = new Timer { Interval = 100 };
+                    exit.Tick += (t, a) => { exit.Stop(); Application.Exit(); };
+                    exit.Start();
                 }
                 catch (Exception exp)
                 {
