@@ -46,6 +46,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Identify_WithALinkedMp3ThatIsGone_SaysSoAndStops()
+        {
+            Open(Docx.Paper("参考答案"));
+            Range range = Document.Range(20, 20);
+            range.InsertAfter("gone.mp3");
+            object missing = System.Reflection.Missing.Value;
+            Document.Hyperlinks.Add(range, "/nonexistent/gone.mp3", ref missing, ref missing, ref missing, ref missing);
+
+            Click("buttonIdentify_Click");
+
+            Assert.Contains("音频文件识别有误，请查看文件是否存在！", Messages);
+        }
+
+        [Fact]
         public void InsertMp3_AtTheStartOrWithoutText_IsRefused()
         {
             Open(Docx.Paper("参考答案"));

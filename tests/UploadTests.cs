@@ -60,6 +60,22 @@ namespace Tests
             Assert.Equal(new[] { "小学", "初中", "高中" }, stages);
         }
 
+        [Fact]
+        public void PaperInfo_WithTheLoginCancelled_IsNotShown()
+        {
+            bool shown = false;
+            OnDialog = form =>
+            {
+                shown |= form is PaperInfoForm;
+                return form is LoginForm && Later(form, () => ((Button)Find(form, "buttonCancel")).PerformClick());
+            };
+
+            Click("toolStripMenuItemPaperInfo_Click");
+
+            Assert.False(shown);
+            Assert.Equal("", PaperInfoForm.static_postpaperrequest);
+        }
+
         private string Upload(string paperName)
         {
             string examId = null;
