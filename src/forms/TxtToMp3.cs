@@ -26,7 +26,7 @@ namespace TorneBex.DJTool.forms
         {
             InitializeComponent();
             MainForm.fileName = string.Empty;
-            foreach (NeoSpeechVoiceType voice in (NeoSpeech.NeoSpeechVoices ?? new System.Collections.Generic.Dictionary<NeoSpeechVoiceType, SpeechLib.SpObjectToken>()).Keys)
+            foreach (NeoSpeechVoiceType voice in NeoSpeech.NeoSpeechVoices.Keys)
             {
                 this.comboBoxVoice.Items.Add(voice);
             }
@@ -34,7 +34,12 @@ namespace TorneBex.DJTool.forms
             {
                 this.comboBoxVoice.SelectedIndex = 0;
             }
-            this.textBoxFileName.Text = "audio" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            this.textBoxFileName.Text = DefaultFileName();
+        }
+
+        private static string DefaultFileName()
+        {
+            return "audio" + DateTime.Now.ToString("yyyyMMddHHmmss");
         }
 
         private void buttonCreate_Click(object sender, EventArgs e)
@@ -47,7 +52,7 @@ namespace TorneBex.DJTool.forms
             TTSConfig config = new TTSConfig();
             string folder = Path.Combine(Application.StartupPath, config.GetSavePath());
             Directory.CreateDirectory(folder);
-            string file = Path.Combine(folder, this.textBoxFileName.Text.Trim() == "" ? "audio" + DateTime.Now.ToString("yyyyMMddHHmmss") : this.textBoxFileName.Text.Trim());
+            string file = Path.Combine(folder, this.textBoxFileName.Text.Trim() == "" ? DefaultFileName() : this.textBoxFileName.Text.Trim());
             NeoSpeechVoiceType voice = this.comboBoxVoice.SelectedItem == null ? NeoSpeechVoiceType.Anna : (NeoSpeechVoiceType)this.comboBoxVoice.SelectedItem;
             this.Cursor = Cursors.WaitCursor;
             int task = SpeechProcessor.Instance.EnqueueSpeech(this.textBoxText.Text.Trim(), voice, config.GetRate(), file);

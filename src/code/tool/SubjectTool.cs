@@ -75,8 +75,9 @@ namespace TorneBex.DJTool.code.tool
                     if (current != null) current.subjecthtmlcontent += block.Value;
                     continue;
                 }
-                int level = MatchContent.match(level1, text) ? 1 : (MatchContent.match(level2, text) || question == null ? 2 : 3);
-                Match pre = FirstMatch(level == 1 ? level1 : (MatchContent.match(level2, text) ? level2 : level3), text);
+                bool isQuestion = MatchContent.match(level2, text);
+                int level = MatchContent.match(level1, text) ? 1 : (isQuestion || question == null ? 2 : 3);
+                Match pre = FirstMatch(level == 1 ? level1 : (isQuestion ? level2 : level3), text);
                 Subject subject = NewSubject(CutText(block.Value, pre.Groups["pre"].Value.Length), ChineseNumber(pre.Groups["sequence"].Value), ++index);
                 subject.rangestart = heading < spots.Count ? spots[heading].paragraphsStart : 0;
                 heading++;
@@ -434,8 +435,8 @@ namespace TorneBex.DJTool.code.tool
                 if (type == Subject.SubjecttypeEnum.填空题 && answer.Split('|').Length != blanks) return yellow("答案个数与空数不一致");
                 if (type == Subject.SubjecttypeEnum.判断题 && !IsRight(answer) && !IsWrong(answer)) return yellow("判断题答案不是对或错");
             }
-            Subject parent = Flatten(all ?? new List<Subject>()).FirstOrDefault(x => !string.IsNullOrEmpty(subject.ParentId) && x.Id == subject.ParentId);
-            List<Subject> siblings = parent == null ? all ?? new List<Subject>() : parent.ListChild;
+            Subject parent = Flatten(all).FirstOrDefault(x => !string.IsNullOrEmpty(subject.ParentId) && x.Id == subject.ParentId);
+            List<Subject> siblings = parent == null ? all : parent.ListChild;
             if (siblings.Count(x => x.套卷序号 == subject.套卷序号) > 1) return yellow("题号重复");
             return ok;
         }
