@@ -363,6 +363,7 @@ namespace TorneBex.DJTool
 		{
 			LoginForm loginForm = new LoginForm();
 			loginForm.ShowDialog();
+			loginForm.Dispose();
 		}
 
 		private void toolStripMenuItemPaperInfo_Click(object sender, EventArgs e)
@@ -578,8 +579,8 @@ namespace TorneBex.DJTool
             {
                 return string.Empty;
             }
-            // Only full-width option letters A to G and digits 1 to 9 are mapped. A full-width 0
-            // and other letters are left as they are.
+            // Only full-width option letters A to G and digits 0 to 9 are mapped. Other letters
+            // are left as they are.
             html = html.Replace("Ａ", "A");
             html = html.Replace("Ｂ", "B");
             html = html.Replace("Ｃ", "C");
@@ -596,6 +597,7 @@ namespace TorneBex.DJTool
             html = html.Replace("７", "7");
             html = html.Replace("８", "8");
             html = html.Replace("９", "9");
+            html = html.Replace("０", "0");
             return html;
         }
         // 去除Html中的b标记，并将i标记替换为span标记
@@ -1406,6 +1408,7 @@ namespace TorneBex.DJTool
             {
                 LoginForm frm = new LoginForm();
                 DialogResult dr = frm.ShowDialog();
+                frm.Dispose();
                 if (dr.Equals(DialogResult.Cancel))
                 {
                     return;
@@ -1450,6 +1453,7 @@ namespace TorneBex.DJTool
                     UploadSuccess successForm = new UploadSuccess();
                     successForm.ExamId = row.data.examId;
                     successForm.ShowDialog();
+                    successForm.Dispose();
                 }
             }
 
@@ -1576,6 +1580,7 @@ namespace TorneBex.DJTool
             {
                 LoginForm frm = new LoginForm();
                 DialogResult dr = frm.ShowDialog();
+                frm.Dispose();
                 if (dr.Equals(DialogResult.Cancel))
                 {
                     return false;
@@ -1777,6 +1782,7 @@ namespace TorneBex.DJTool
             Form frm = new TxtToMp3();
             frm.StartPosition = FormStartPosition.CenterParent;
             frm.ShowDialog();
+            frm.Dispose();
 
             if (!string.IsNullOrEmpty(fileName))
             {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using TorneBex.DJTool;
+using TorneBex.DJTool.code.tool;
 using TorneBex.DJTool.forms;
 using Xunit;
 
@@ -43,6 +44,20 @@ namespace Tests
             string copy = Directory.GetFiles(Application.StartupPath + "/uploadfile", "*.mp3").Single();
             Assert.Contains("soundFile=" + copy, question);
             Assert.Equal(mp3, File.ReadAllBytes(copy));
+        }
+
+        [Fact]
+        public void SpeechProcessor_SpeaksWithTheVoiceOfItsTask()
+        {
+            byte[][] mp3 = new[] { NeoSpeechVoiceType.Lili, NeoSpeechVoiceType.Anna }.Select(voice =>
+            {
+                string file = Path.Combine(Path.GetTempPath(), "voice-" + Path.GetRandomFileName());
+                int task = SpeechProcessor.Instance.EnqueueSpeech("你好，同学们。", voice, file);
+                while (SpeechProcessor.Instance.GetStatus(task) != SpeechStatus.Done) Pump(100);
+                return File.ReadAllBytes(file + ".mp3");
+            }).ToArray();
+
+            Assert.NotEqual(mp3[0], mp3[1]);
         }
 
         [Fact]

@@ -18,10 +18,13 @@ namespace Tests
         [Fact]
         public void Identify_GivesTheTreeAndTheReportListsTheQuestionWithoutAnswer()
         {
-            Open(Docx.Paper("参考答案"));
+            // Section 三 is numbered in full-width digits, １．to １０．
+            string[] fullWidth = Enumerable.Range(1, 10).SelectMany(i => new[] { string.Concat(i.ToString().Select(c => (char)(c + 0xFEE0))) + "．Why?", "答案：a" }).ToArray();
+            Open(Docx.Paper(new[] { "三、简答题" }.Concat(fullWidth).Concat(new[] { "参考答案" }).ToArray()));
 
-            Assert.Equal(new[] { 1, 2 }, Subjects.Select(x => x.套卷序号));
-            List<Subject> questions = Subjects.SelectMany(x => x.ListChild).ToList();
+            Assert.Equal(new[] { 1, 2, 3 }, Subjects.Select(x => x.套卷序号));
+            Assert.Equal(Enumerable.Range(1, 10), Subjects[2].ListChild.Select(x => x.套卷序号));
+            List<Subject> questions = Subjects.Take(2).SelectMany(x => x.ListChild).ToList();
             Assert.Equal(new[] { 1, 2, 3, 4 }, questions.Select(x => x.套卷序号));
             Assert.Equal(new[] { Subject.SubjecttypeEnum.单选题, Subject.SubjecttypeEnum.单选题, Subject.SubjecttypeEnum.填空题, Subject.SubjecttypeEnum.填空题 }, questions.Select(x => x.题目类型).ToArray());
             Assert.Equal(new[] { "A", "B", "blue", "" }, questions.Select(x => x.answer.subjecttextanswer));
@@ -34,6 +37,17 @@ namespace Tests
             Report report = Application.OpenForms.OfType<Report>().Single();
             ListView list = (ListView)Find(report, "listViewError");
             Assert.Equal(new[] { "第4题|缺少答案" }, list.Items.Cast<ListViewItem>().Select(x => x.Text + "|" + x.SubItems[1].Text));
+        }
+
+        [Fact]
+        public void Identify_HeadingLikeFirstTableCell_LeavesTheNextQuestionAtItsOwnParagraph()
+        {
+            Open(Docx.Write("一、单项选择题", "1. 中国的首都是（  ）", new[] { new[] { "1. 北京", "2. 上海" }, new[] { "3. 广州", "4. 深圳" } },
+                "A. 上海  B. 北京", "答案：B", "2. 下列哪个数是偶数（  ）", "A. 1  B. 2", "答案：B"));
+
+            Microsoft.Office.Interop.Word.Document doc = Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document;
+            Assert.StartsWith("2. 下列", doc.Paragraphs[9].Range.Text);
+            Assert.Equal(doc.Paragraphs[9].Range.Start, Subjects[0].ListChild[1].rangestart);
         }
 
         [Fact]

@@ -85,15 +85,15 @@ namespace TorneBex.DJTool.code.core
             return x.paragraphsNum.CompareTo(y.paragraphsNum);
         }
         /// <summary>
-        /// A start equal to a table's Start or End counts as outside. Every table in the document
-        /// is checked on each call.
+        /// A start equal to a table's Start counts as inside, one equal to its End as outside.
+        /// Every table in the document is checked on each call.
         /// </summary>
         public static bool checkThisContentIsInTable(int start, Microsoft.Office.Interop.Word.Document doc)
         {
             Tables tables = doc.Tables;
             foreach (Microsoft.Office.Interop.Word.Table table in tables)
             {
-                if (table.Range.Start < start && start < table.Range.End)
+                if (table.Range.Start <= start && start < table.Range.End)
                 {
                     return false;
                 }

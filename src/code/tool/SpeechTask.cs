@@ -15,8 +15,6 @@ namespace TorneBex.DJTool.code.tool
         {
             //初始化语音引擎对象
             SpVoice voice = new SpVoice();
-            // The requested voice is replaced, so every task always speaks with Anna.
-            VoiceType = NeoSpeechVoiceType.Anna;
             voice.Voice = NeoSpeech.GetVoice(VoiceType);
             voice.Rate = Rate;
             //创建输出文件流对象
