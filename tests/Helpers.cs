@@ -179,6 +179,11 @@ namespace Tests
             OnDialog = previous;
         }
 
+        protected Microsoft.Office.Interop.Word.Document Document
+        {
+            get { return Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document; }
+        }
+
         protected List<TorneBex.DJTool.code.mode.Subject> Subjects
         {
             get { return Field<List<TorneBex.DJTool.code.mode.Subject>>(Main, "listSubject"); }

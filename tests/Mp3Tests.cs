@@ -13,11 +13,6 @@ namespace Tests
     {
         public Mp3Tests(ServerFixture server) : base(server) { }
 
-        private Document Document
-        {
-            get { return Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document; }
-        }
-
         [Fact]
         public void InsertMp3_SpeaksTheTextLinksTheMp3AndRecognitionCarriesItIntoTheQuestion()
         {

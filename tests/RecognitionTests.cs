@@ -31,7 +31,7 @@ namespace Tests
             Assert.Equal(new[] { false, true, false, false }, questions[1].answers.Select(x => x.isanswer));
             Assert.Contains("<check>B. is  </check>", questions[1].subjecthtmlcontent);
             Assert.DoesNotContain("答案", questions[0].subjecthtmlcontent);
-            Microsoft.Office.Interop.Word.Document doc = Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document;
+            Microsoft.Office.Interop.Word.Document doc = Document;
             Assert.Equal(doc.Paragraphs[3].Range.Start, questions[0].rangestart);
 
             Report report = Application.OpenForms.OfType<Report>().Single();
@@ -45,7 +45,7 @@ namespace Tests
             Open(Docx.Write("一、单项选择题", "1. 中国的首都是（  ）", new[] { new[] { "1. 北京", "2. 上海" }, new[] { "3. 广州", "4. 深圳" } },
                 "A. 上海  B. 北京", "答案：B", "2. 下列哪个数是偶数（  ）", "A. 1  B. 2", "答案：B"));
 
-            Microsoft.Office.Interop.Word.Document doc = Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document;
+            Microsoft.Office.Interop.Word.Document doc = Document;
             Assert.StartsWith("2. 下列", doc.Paragraphs[9].Range.Text);
             Assert.Equal(doc.Paragraphs[9].Range.Start, Subjects[0].ListChild[1].rangestart);
         }
@@ -58,7 +58,7 @@ namespace Tests
             third.answer.subjecttextanswer = third.answer.subjecthtmlanswer = "changed";
             string firstContent = Subjects[0].ListChild[0].subjecthtmlcontent;
             int fourthStart = fourth.rangestart;
-            Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document.Application.Selection.SetRange(third.rangestart, fourth.rangestart);
+            Document.Application.Selection.SetRange(third.rangestart, fourth.rangestart);
 
             Click("btnOneIdentify_Click");
 
@@ -73,7 +73,7 @@ namespace Tests
         public void OneIdentify_SelectionNotAtAQuestion_IsRefused()
         {
             Open(Docx.Paper("参考答案"));
-            Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document.Application.Selection.SetRange(1, 5);
+            Document.Application.Selection.SetRange(1, 5);
 
             Click("btnOneIdentify_Click");
 

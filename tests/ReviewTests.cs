@@ -29,7 +29,7 @@ namespace Tests
             Assert.Single(JsonHelper.JsonDeserialize<List<Subject>>(colour.Substring(22, colour.Length - 27).Replace("\\\"", "\"").Replace("\\\\", "\\")));
 
             Main.SubjectSelect("1.2", "1");
-            Microsoft.Office.Interop.Word.Selection selection = Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document.Application.Selection;
+            Microsoft.Office.Interop.Word.Selection selection = Document.Application.Selection;
             Assert.Equal(new[] { Subjects[0].ListChild[1].rangestart, Subjects[1].rangestart }, new[] { selection.Start, selection.End });
         }
 

@@ -13,7 +13,7 @@ namespace Tests
         {
             Open(Docx.Paper("参考答案"));
 
-            Assert.NotNull(Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document);
+            Assert.NotNull(Document);
             Assert.Equal(new[] { "1", "2" }, Subjects.Select(x => x.Id));
             Assert.Equal(new[] { "1.1", "1.2" }, Subjects[0].ListChild.Select(x => x.Id));
             Assert.Equal(Path.GetTempPath().TrimEnd('/'), Main.testpaper.Path);
@@ -27,7 +27,7 @@ namespace Tests
             Assert.Equal("", Subjects[0].ListChild[1].answer.subjecttextanswer);
 
             Click("buttonConvert_Click");
-            Microsoft.Office.Interop.Word.Document doc = Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document;
+            Microsoft.Office.Interop.Word.Document doc = Document;
             Assert.Equal(0, doc.Tables.Count);
             int count = doc.Paragraphs.Count;
             Assert.Equal(new[] { "参考答案\r", "1.B\r", "2.C\r" }, Enumerable.Range(count - 3, 3).Select(i => doc.Paragraphs[i].Range.Text));
@@ -45,7 +45,7 @@ namespace Tests
             Open(path);
 
             Assert.Contains("请先安装Office Word 2007或以上版本再程序运行此程序。", Messages);
-            Assert.Null(Field<MainContent.MainContent>(Main, "mainContent").WordBrowers.document);
+            Assert.Null(Document);
         }
     }
 }
