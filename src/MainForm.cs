@@ -211,7 +211,7 @@ namespace TorneBex.DJTool
                 DialogResult result1 = MessageBox.Show("当前导卷工具并不是最新版本，是否更新为最新版本", "自动更新", MessageBoxButtons.OKCancel);
                 if (result1 == DialogResult.OK)
                 {
-                    toolStripMenuItemUpdate_Click(null, null);
+                    this.Invoke(new EventHandler(toolStripMenuItemUpdate_Click), null, null);
                 }
             }
 
@@ -921,7 +921,7 @@ namespace TorneBex.DJTool
             string valueString = newSubject.subjecthtmlcontent.Replace("<check>", "").Replace("</check>", "").Replace("<nocheck>", "").Replace("</nocheck>", "");    
             // Flash objects that come back from the page with no inner content get their movie and
             // FlashVars params rebuilt from the data and FlashVars attributes.
-            Regex re = new Regex(@"<object.*data=""(.+?)"".*FlashVars=""(.+?)"".*>(.+?)</object>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            Regex re = new Regex(@"<object.*data=""(.+?)"".*FlashVars=""(.+?)"".*?>(.*?)</object>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (Match ma in re.Matches(valueString))
             {
                 if (ma.Success && ma.Groups[3].Value.Trim() == "")
@@ -1097,7 +1097,6 @@ namespace TorneBex.DJTool
                string content = ReplaceImgNbsp(item.subjecthtmlcontent);
                content = Regex.Replace(content, @"^<pre[^>]*>([\s\S]+?)</pre>(.*)", "$1$2", RegexOptions.IgnoreCase);
                subitem.subjecthtmlcontent = content; ;
-               item.answer.subjecthtmlanswer = ReplaceImgNbsp(item.answer.subjecthtmlanswer);
                List<string> attlist = new List<string>();
                attlist.AddRange(HtmlUtil.imgSrcForName(ref subitem.subjecthtmlcontent, this.uploadimgsdic));
                subitem.subjecttextcontent = item.subjecttextcontent;
@@ -1110,6 +1109,7 @@ namespace TorneBex.DJTool
                subitem.subjecttype = item.题目类型.GetHashCode().ToString();
                if (item.answer != null && item.answer.subjecthtmlanswer!=null)
                {
+                   item.answer.subjecthtmlanswer = ReplaceImgNbsp(item.answer.subjecthtmlanswer);
                    string answerContent = item.answer.subjecthtmlanswer;
                    subitem.answerhtmlcontent = answerContent;
 
@@ -1152,7 +1152,7 @@ namespace TorneBex.DJTool
             do
             {
                 oldStr = html;
-                html = Regex.Replace(html, @"<img(.+?)\r\n(.+?)>", "<img$1 $2>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+                html = Regex.Replace(html, @"<img([^>]+?)\r\n(.+?)>", "<img$1 $2>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             }
             while (oldStr != html);
             return html;

@@ -56,6 +56,28 @@ namespace Tests
         }
 
         [Fact]
+        public void InsertMp3_IntoAFolderThatIsNotThere_SaysItFailedAndTheQueueGoesOn()
+        {
+            Open(Docx.Paper("参考答案"));
+            Document.Application.Selection.SetRange(20, 20);
+            OnDialog = form => form is TxtToMp3 && Later(form, () =>
+            {
+                Find(form, "textBoxText").Text = "Hello.";
+                Find(form, "textBoxFileName").Text = "missing/audio";
+                ((Button)Find(form, "buttonCreate")).PerformClick();
+                ((Button)Find(form, "buttonCancel")).PerformClick();
+            });
+
+            Click("InsertMP3_Click");
+
+            Assert.Contains("音频生成失败，请重试！", Messages);
+            string file = Path.Combine(Path.GetTempPath(), "after-" + Path.GetRandomFileName());
+            int task = SpeechProcessor.Instance.EnqueueSpeech("Hello.", NeoSpeechVoiceType.Anna, file);
+            for (int i = 0; i < 100 && SpeechProcessor.Instance.GetStatus(task) != SpeechStatus.Done; i++) Pump(100);
+            Assert.True(File.Exists(file + ".mp3"));
+        }
+
+        [Fact]
         public void Identify_WithALinkedMp3ThatIsGone_SaysSoAndStops()
         {
             Open(Docx.Paper("参考答案"));

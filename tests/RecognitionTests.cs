@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using TorneBex.DJTool.code.core;
 using TorneBex.DJTool.code.mode;
 using TorneBex.DJTool.code.tool;
+using TorneBex.DJTool.code.util;
 using TorneBex.DJTool.forms;
 using Xunit;
 
@@ -144,6 +145,15 @@ namespace Tests
             Assert.Equal("Ann is named.", SubjectTool.NoHTML(passage.ListChild[0].questionthinking));
             Assert.Equal(new[] { "对", "×" }, list[1].ListChild.Select(x => x.answer.subjecttextanswer));
             Assert.Equal(new[] { "1", "0" }, list[1].ListChild.Select(x => x.answers.Single().content));
+        }
+
+        [Fact]
+        public void TagsChecker_EndsANameAtAnyWhiteSpaceAndLeavesAnUnfinishedTagAtTheEnd()
+        {
+            Assert.True(TagsChecker.check("<span\r\nlang=EN-US>x</span><b\tid=\"1\">y</b>"));
+            Assert.Equal("<p\nid=\"1\">x</p>", TagsChecker.fix("<p\nid=\"1\">x"));
+            Assert.Equal(new[] { "a <", "a </" }, new[] { TagsChecker.fix("a <"), TagsChecker.fix("a </") });
+            Assert.True(TagsChecker.check("a </"));
         }
     }
 }

@@ -36,5 +36,34 @@ namespace Tests
                 File.WriteAllText(serverVersion, "1.0.0.0");
             }
         }
+
+        [Fact]
+        public void Start_WithANewerVersion_AsksAndShowsTheUpdateOnTheMainFormsThread()
+        {
+            bool? otherThread = null;
+            OnDialog = form =>
+            {
+                if (!(form is TorneBex.DJTool.forms.Update)) return false;
+                otherThread = form.InvokeRequired;
+                return Later(form, form.Close);
+            };
+            string serverVersion = Path.Combine(Server.Data, "tool", "DJToolSetup.txt");
+            File.WriteAllText(serverVersion, "1.2.0.0");
+            try
+            {
+                using (TorneBex.DJTool.MainForm started = new TorneBex.DJTool.MainForm())
+                {
+                    started.Show();
+                    for (int i = 0; i < 50 && otherThread == null; i++) Pump(200);
+                }
+            }
+            finally
+            {
+                File.WriteAllText(serverVersion, "1.0.0.0");
+            }
+
+            Assert.Contains("当前导卷工具并不是最新版本，是否更新为最新版本", Messages);
+            Assert.False(otherThread);
+        }
     }
 }

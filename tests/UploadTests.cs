@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal("", PaperInfoForm.static_postpaperrequest);
         }
 
-        private string Upload(string paperName)
+        private string Upload(string paperName, System.Action edit = null)
         {
             string examId = null;
             OnDialog = form =>
@@ -91,6 +91,7 @@ namespace Tests
                 });
             };
             Open(Docx.Write("一、填空题", "IMG:1. Look: ____", "答案：a cat", "2. The sky is ____.", "答案：blue"));
+            edit?.Invoke();
             Click("buttonUpload_Click");
             return examId;
         }
@@ -107,6 +108,15 @@ namespace Tests
             string image = Directory.GetFiles(Path.Combine(Server.Data, "files")).Single();
             Assert.Contains("http://127.0.0.1:8090/files/" + Path.GetFileName(image), paper);
             Assert.True(File.Exists(Application.StartupPath + "/paperbak/期中英语.xml"));
+        }
+
+        [Fact]
+        public void Upload_AQuestionWithoutAnswerHtml_StillPostsThePaper()
+        {
+            string examId = Upload("期中英语", () => Subjects[0].ListChild[1].answer.subjecthtmlanswer = null);
+
+            Assert.NotNull(examId);
+            Assert.Contains("The sky is", File.ReadAllText(Path.Combine(Server.Data, "papers", examId + ".xml")));
         }
 
         [Fact]

@@ -37,6 +37,14 @@ namespace Tests
         }
 
         [Fact]
+        public void WordHelper_OpenDocument_OpensTheGivenFile()
+        {
+            Microsoft.Office.Interop.Word.Document doc = (Microsoft.Office.Interop.Word.Document)TorneBex.DJTool.code.WordHelper.openDocument(Docx.Paper(), false);
+
+            Assert.StartsWith("期中测试卷\r一、单项选择题\r", doc.Content.Text);
+        }
+
+        [Fact]
         public void OpenWord_FileThatIsNotWord_SaysToInstallWord()
         {
             string path = Path.GetTempFileName() + ".doc";

@@ -14,7 +14,7 @@ namespace TorneBex.DJTool.code
                 // Each call starts a separate Word instance.
                 _Application _word = new ApplicationClass();
                 _word.Visible = visible; //display the word instance
-                _Document doc = _word.Documents.Add(ref _o, ref _o, ref _o, ref _o);
+                _Document doc = _word.Documents.Open(filename);
                 return doc;
         }
         /**驱动打开文档**/

@@ -121,9 +121,9 @@ namespace TorneBex.DJTool.forms
                     // alive until its request returns.
                     getUserSeting.Start();
                     loop = 0;
-                    // Blocks the UI thread, polling every 100 ms until the worker stores a
-                    // non-empty paper list or 300 tries pass, which is about 30 seconds at most.
-                    while (String.IsNullOrEmpty(PaperInfoForm.static_postpaperrequest))
+                    // Blocks the UI thread, polling every 100 ms until the worker reports success or
+                    // ends, or 300 tries pass, which is about 30 seconds at most.
+                    while (!this.progressBarRet && getUserSeting.IsAlive)
                     {
                         System.Threading.Thread.Sleep(sleep);
                         ++loop;
@@ -207,7 +207,7 @@ namespace TorneBex.DJTool.forms
                 //登录成功，全局保存账户密码
 
                 UploadSuccess.UserName = textBoxAccount.Text.Trim();
-                UploadSuccess.UserPwd = textBoxPassword.Text.Trim(); //成功登录后，全局保存账户密码
+                UploadSuccess.UserPwd = textBoxPassword.Text; //成功登录后，全局保存账户密码
 
 
                 //成功请求，授权口令写入本地配置文件
@@ -277,15 +277,15 @@ namespace TorneBex.DJTool.forms
                 nameValues_paper.Add("pagesize", "100");
                 postPaperResult = helper_paper.postHttpRequest(node_postpaper_addr.InnerText, nameValues_paper);
 
-                // On an empty response the shared field is not written, so the UI-thread wait runs
-                // until its limit unless the field was already set.
+                // On an empty response the shared field is not written, and the UI-thread wait ends
+                // with the worker.
                 if (String.IsNullOrEmpty(postPaperResult))
                 {
 
                     return false;
                 }
-                // The wait loop in buttonLogin_Click watches this field, so storing it ends that
-                // wait.
+                // PaperInfoForm reads the paper list from this field; the wait loop in
+                // buttonLogin_Click ends once this method has returned true.
                 PaperInfoForm.static_postpaperrequest = postPaperResult; //write static
                 PaperInfoForm.static_userid = xmlNodeAccount.InnerText;
                 //写入用户名

@@ -25,8 +25,8 @@ namespace TorneBex.DJTool.code.tool
             Mp3WriterConfig oConfig = new Mp3WriterConfig(inStream.Format);
             try
             {
-                // Failures while encoding are only logged; the caller gets no exception and the
-                // MP3 may be partial or empty.
+                // Failures while encoding are logged and the partial MP3 is deleted; the caller
+                // gets no exception and finds no MP3.
                 try
                 {
                     //将wav文件保存为Mp3格式
@@ -51,6 +51,7 @@ namespace TorneBex.DJTool.code.tool
                     log.Error("-------------------------------wav转mp3-------------------------------");
                     log.Error("方法名：Wav2Mp3，时间：" + DateTime.Now.ToString());
                     log.Error(e.Message);
+                    File.Delete(OutFile);
                 }
             }
             finally

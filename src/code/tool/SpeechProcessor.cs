@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
+using log4net;
 
 namespace TorneBex.DJTool.code.tool
 {
@@ -7,7 +9,10 @@ namespace TorneBex.DJTool.code.tool
     {
         public bool IsRunning { get; set; }
         public Queue<SpeechTask> SpeechQueue { get; set; }
-
+        /// <summary>
+        /// 日志
+        /// </summary>
+        private static ILog log = LogManager.GetLogger("Daily.Logging");
 
         private static SpeechProcessor instance;
 
@@ -45,8 +50,17 @@ namespace TorneBex.DJTool.code.tool
                         while (SpeechQueue.Count > 0)
                         {
                             SpeechTask task = SpeechQueue.Dequeue();
-                            // An exception from Run is not caught here and leaves this thread.
-                            task.Run();
+                            // A task that fails is logged, and the queue goes on with the next one.
+                            try
+                            {
+                                task.Run();
+                            }
+                            catch (Exception e)
+                            {
+                                log.Error("-------------------------------语音转换-------------------------------");
+                                log.Error("方法名：SpeechProcessor.Start，时间：" + DateTime.Now.ToString());
+                                log.Error(e.Message);
+                            }
                         }
                     }
                 }

@@ -56,7 +56,7 @@ namespace TorneBex.DJTool.code.util
 
             string formitemTemplate =   "--" + boundary + Environment.NewLine +
                                         "Content-Disposition: form-data; name=\"{0}\";" + Environment.NewLine + Environment.NewLine +
-                                        "{1}";
+                                        "{1}" + Environment.NewLine;
 
             foreach (string key in formData.Keys)
             {
@@ -137,7 +137,7 @@ namespace TorneBex.DJTool.code.util
             //时间分隔符
             string strBoundary = "----------" + DateTime.Now.Ticks.ToString("x");
             //定义尾部数据分隔线
-            byte[] endBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + strBoundary + "\r\n");
+            byte[] endBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + strBoundary + "--\r\n");
 
             StringBuilder sb = new StringBuilder();
             sb.Append("--");
@@ -174,12 +174,11 @@ namespace TorneBex.DJTool.code.util
 
             Stream ms = new MemoryStream();//将数据写到另一个流
 
-            // Each field begins with a newline, which ends the previous part; the file header
-            // written after the fields starts with "--" and relies on that.
-            string formTemplate =   Environment.NewLine + "--" + strBoundary + Environment.NewLine +
+            // Each field ends with a newline, so the next part's "--" starts a line of its own.
+            string formTemplate =   "--" + strBoundary + Environment.NewLine +
                                     "Content-Disposition: form-data; name=\"{0}\";" + Environment.NewLine +
                                     Environment.NewLine +
-                                    "{1}";
+                                    "{1}" + Environment.NewLine;
             foreach (string key in formData.Keys)
             {
                 var itembytes = System.Text.Encoding.UTF8.GetBytes(string.Format(formTemplate, key, formData[key]));
@@ -227,6 +226,7 @@ namespace TorneBex.DJTool.code.util
                 postStream.Close();
                 StreamReader sr = new StreamReader(httpReq.GetResponse().GetResponseStream());
                 string returnHtml = sr.ReadToEnd();
+                sr.Close();
                 return returnHtml;
 
             }
@@ -262,14 +262,14 @@ namespace TorneBex.DJTool.code.util
 
 
 
-            // Keys and values are appended without URL-encoding and leave a trailing "&"; with no
-            // query string the URL simply ends in "?".
+            // Keys and values are URL-encoded and leave a trailing "&"; with no query string the
+            // URL simply ends in "?".
             string postdata = "?";
             if (querystring != null)
             {
                 foreach (string key in querystring.Keys)
                 {
-                    postdata += key + "=" + querystring.Get(key) + "&";
+                    postdata += Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(querystring.Get(key)) + "&";
                 }
             }
 
@@ -305,7 +305,7 @@ namespace TorneBex.DJTool.code.util
             string header = sb.ToString();
             var headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
 
-            var footerboundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
+            var footerboundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
 
             var fs = new FileStream(uploadfile, FileMode.Open, FileAccess.Read);
 
@@ -335,6 +335,7 @@ namespace TorneBex.DJTool.code.util
             {
                 requestStream.Write(buffer, 0, bytesRead);
             }
+            fs.Close();
             requestStream.Write(footerboundarybytes, 0, footerboundarybytes.Length);
 
             var response = httpReq.GetResponse();
@@ -344,6 +345,8 @@ namespace TorneBex.DJTool.code.util
             //读取所有
 
             string returnHtml = sr.ReadToEnd().ToString();
+            sr.Close();
+            response.Close();
 
             //返回服务器发来的流
             return returnHtml;

@@ -84,10 +84,10 @@ namespace TorneBex.DJTool.code.util
                         hasValueChar = false;
                     }
                 } 
-                else if (ch == '<') 
+                else if (ch == '<' && i < str.Length) 
                 {
                     ch = str[i++];
-                    if (ch == '/') //如果是关闭标签
+                    if (ch == '/' && i < str.Length) //如果是关闭标签
                     { 
                         ch = str[i++];
                         while (i < str.Length && ch != '>') 
@@ -107,9 +107,9 @@ namespace TorneBex.DJTool.code.util
                     else 
                     {
                         temp = ch; 
-                        // The tag name ends at a space or '>', so attributes are not part of the
+                        // The tag name ends at white space or '>', so attributes are not part of the
                         // name.
-                        while (i < str.Length && ch != ' ' && ch != ' ' && ch != '>') 
+                        while (i < str.Length && !char.IsWhiteSpace(ch) && ch != '>') 
                         {
                             tag.Append(ch);
                             temp = ch;

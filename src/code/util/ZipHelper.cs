@@ -16,12 +16,19 @@ namespace TorneBex.DJTool.code.util
                 sourceFilePath += System.IO.Path.DirectorySeparatorChar;
             }
             ZipOutputStream zipStream = new ZipOutputStream(File.Create(destinationZipFilePath));
-            // Deflate level on SharpZipLib's 0–9 scale.
-            zipStream.SetLevel(6);
-            CreateZipFiles(sourceFilePath, zipStream, sourceFilePath);
-            // Finish writes the central directory. Without it the archive is unreadable.
-            zipStream.Finish();
-            zipStream.Close();
+            try
+            {
+                // Deflate level on SharpZipLib's 0–9 scale.
+                zipStream.SetLevel(6);
+                CreateZipFiles(sourceFilePath, zipStream, sourceFilePath);
+                // Finish writes the central directory. Without it the archive is unreadable.
+                zipStream.Finish();
+            }
+            finally
+            {
+                // Closed on every path, so a failed archive does not stay locked.
+                zipStream.Close();
+            }
         }
 
         private static void CreateZipFiles(string sourceFilePath, ZipOutputStream zipStream, string staticFile)
