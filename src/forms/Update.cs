@@ -20,7 +20,6 @@ namespace TorneBex.DJTool.forms
         /// </summary>
         private const string UpdateAddress = "http://updates.example/examination/tool/";
         private ILog log = LogManager.GetLogger("Daily.Logging");
-        private MainForm mainForm;
         private IContainer components = null;
         private Label labelVersion;
         private Label labelServerVersion;
@@ -31,7 +30,6 @@ namespace TorneBex.DJTool.forms
 
         public Update(MainForm mainForm)
         {
-            this.mainForm = mainForm;
             InitializeComponent();
         }
 
@@ -81,13 +79,8 @@ namespace TorneBex.DJTool.forms
                     this.progressBarDownload.Value = 100;
                     Process.Start(setup);
                     this.Close();
-                    // Run from the menu, this dialog's own loop is still running here: the
-                    // program then exits once that loop has ended.
-                    if (this.mainForm.InvokeRequired)
-                    {
-                        Application.Exit();
-                        return;
-                    }
+                    // This dialog's own loop is still running here: the program then exits once
+                    // that loop has ended.
                     Timer exit = new Timer { Interval = 100 };
                     exit.Tick += (t, a) => { exit.Stop(); Application.Exit(); };
                     exit.Start();
