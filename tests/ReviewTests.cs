@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using TorneBex.DJTool.code.mode;
 using TorneBex.DJTool.code.tool;
@@ -59,6 +60,21 @@ namespace Tests
             Assert.Equal(new[] { "2.1", "2.2", "2.9" }, Subjects[1].ListChild.Select(x => x.Id));
             Assert.Equal("five", Subjects[1].ListChild[2].answers.Single().content);
             Assert.Equal("eval ('show()');", Mono.WebKit.WebBrowser.Scripts.Last(x => !x.Contains("CheckDivColor")));
+        }
+
+        [Fact]
+        public void Tick_AfterAReloadWhileTheProgramIsBusy_StillAppliesTheEdits()
+        {
+            Open(Docx.Paper("参考答案"));
+            Main.LoadDocument();
+            Thread.Sleep(1200);
+            Pump();
+
+            List<Subject> page = JsonHelper.JsonDeserialize<List<Subject>>(Element("hdnSubject").GetAttribute("value"));
+            page[0].ListChild[0].分值 = 5;
+            Element("hdn_update").SetAttribute("value", JsonHelper.JsonSerializer(new List<Subject> { page[0].ListChild[0] }));
+            Pump(1500);
+            Assert.Equal(5, Subjects[0].ListChild[0].分值);
         }
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for the browser engine that Mono's WebBrowser control lacks (assembly mono-webkit,
-// loaded when MONO_BROWSER_ENGINE=webkit). It loads the navigated file, raises LoadFinished so
-// that WinForms fires DocumentCompleted, keeps the elements that have an id with their
-// attributes (GetElementById, GetAttribute, SetAttribute) and accepts InvokeScript without running
-// script, keeping each call in Scripts. Nothing is drawn.
+// loaded when MONO_BROWSER_ENGINE=webkit). It loads the navigated file, raises LoadFinished
+// before Navigate returns so that WinForms fires DocumentCompleted, keeps the elements that have
+// an id with their attributes (GetElementById, GetAttribute, SetAttribute) and accepts
+// InvokeScript without running script, keeping each call in Scripts. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Mono.WebBrowser;
 using Mono.WebBrowser.DOM;
 
@@ -51,15 +50,13 @@ namespace Mono.WebKit
                 if (attributes.ContainsKey("id") && !elements.ContainsKey(attributes["id"])) elements[attributes["id"]] = attributes;
             }
             Document = Dom.Create<IDocument>(DocumentCall);
-            SendOrPostCallback finished = s =>
-            {
-                if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(url));
-            };
             // The control opens about:blank when it is created; Internet Explorer raises no
             // DocumentCompleted for that.
             if (address == "about:blank") return;
-            if (SynchronizationContext.Current != null) SynchronizationContext.Current.Post(finished, null);
-            else finished(null);
+            // Raised before Navigate returns: the control has no document until LoadFinished,
+            // and Internet Explorer keeps one while it navigates, so no timer of the program may
+            // find it missing.
+            if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(url));
         }
 
         private object DocumentCall(string name, object[] args)
