@@ -185,9 +185,9 @@ namespace TorneBex.DJTool
             NeoSpeech.InitNeoSpeechVoices();
 
             this.Text = this.Text +"-"+ AppHelper.AppVersion;
-            BackgroundWorker worker3 = new BackgroundWorker();
-            worker3.DoWork += AutoUpateOnLoad;
-            worker3.RunWorkerAsync();
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += AutoUpateOnLoad;
+            worker.RunWorkerAsync();
 			webBrowser.ScriptErrorsSuppressed = true;
 			// Page script reaches the public members of this form through window.external. The
 			// ComVisible attribute on the class is what allows that.
@@ -199,7 +199,7 @@ namespace TorneBex.DJTool
             if (el != null)
             {
                 string id = el.GetAttribute("id");
-                MatchArray ma = new MatchArray(id);
+                new MatchArray(id);
             }
 
         }
@@ -208,8 +208,8 @@ namespace TorneBex.DJTool
         {
             if (AppHelper.IsUpdateSoft)
             {
-                DialogResult result1 = MessageBox.Show("当前导卷工具并不是最新版本，是否更新为最新版本", "自动更新", MessageBoxButtons.OKCancel);
-                if (result1 == DialogResult.OK)
+                DialogResult result = MessageBox.Show("当前导卷工具并不是最新版本，是否更新为最新版本", "自动更新", MessageBoxButtons.OKCancel);
+                if (result == DialogResult.OK)
                 {
                     this.Invoke(new EventHandler(toolStripMenuItemUpdate_Click), null, null);
                 }
@@ -256,10 +256,10 @@ namespace TorneBex.DJTool
 				{
 					'.'
 				});
-				Subject subject2 = this.listSubject.Find((Subject x) => x.Id == parents[0]);
+				Subject parent = this.listSubject.Find((Subject x) => x.Id == parents[0]);
 				if (parents.Length == 1)
 				{
-					subject = subject2.ListChild.Find((Subject x) => x.Id == id);
+					subject = parent.ListChild.Find((Subject x) => x.Id == id);
 				}
 				else
 				{
@@ -267,8 +267,8 @@ namespace TorneBex.DJTool
 					{
 						// The middle level is matched on the full dotted parentId, not on its
 						// second segment, so child Ids are compared in their full dotted form.
-						subject2 = subject2.ListChild.Find((Subject x) => x.Id == parentId);
-						subject = subject2.ListChild.Find((Subject x) => x.Id == id);
+						parent = parent.ListChild.Find((Subject x) => x.Id == parentId);
+						subject = parent.ListChild.Find((Subject x) => x.Id == id);
 					}
 				}
 			}
@@ -283,25 +283,25 @@ namespace TorneBex.DJTool
 		/// </summary>
 		public void SubjectSelect(string id, string parentId)
 		{
-            object obj = Missing.Value;
+            object missing = Missing.Value;
             Subject sel = this.GetSubject(id, parentId);
-            Subject subject2 = (from x in this.allListSubject
-                                where x.OrderNo > sel.OrderNo
-                                orderby x.OrderNo
-                                select x).FirstOrDefault<Subject>();
-            int end = sel.rangestart;
-            int start = this.mainContent.WordBrowers.document.Paragraphs[this.mainContent.WordBrowers.document.Paragraphs.Count].Range.End;
-            if (subject2 != null)
+            Subject next = (from x in this.allListSubject
+                            where x.OrderNo > sel.OrderNo
+                            orderby x.OrderNo
+                            select x).FirstOrDefault<Subject>();
+            int start = sel.rangestart;
+            int end = this.mainContent.WordBrowers.document.Paragraphs[this.mainContent.WordBrowers.document.Paragraphs.Count].Range.End;
+            if (next != null)
             {
-                start = subject2.rangestart;
+                end = next.rangestart;
             }
            
-            this.mainContent.WordBrowers.document.Application.Selection.SetRange(end, start);
+            this.mainContent.WordBrowers.document.Application.Selection.SetRange(start, end);
             object p = WdGoToItem.wdGoToLine;
             // GoTo moves the selection to bring the spot into view. SetRange is called again
             // afterwards so the subject's span ends up highlighted.
-            this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref p, ref obj, ref obj, ref obj);
-            this.mainContent.WordBrowers.document.Application.Selection.SetRange(end, start);
+            this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref p, ref missing, ref missing, ref missing);
+            this.mainContent.WordBrowers.document.Application.Selection.SetRange(start, end);
             this.mainContent.WordBrowers.document.Application.Activate();
 		}
 
@@ -339,12 +339,11 @@ namespace TorneBex.DJTool
                 }
 
             }
-            catch (System.Runtime.InteropServices.COMException e1)
+            catch (System.Runtime.InteropServices.COMException ex)
             {
                 // A COMException at this point is reported as Word being unavailable.
-                string st = e1.Message;
                 this.log.Error("-------------------------------未安装Office Word 2007或以上版本-------------------------------");
-                this.log.Error(st);
+                this.log.Error(ex.Message);
                 MessageBox.Show("请先安装Office Word 2007或以上版本再程序运行此程序。", "错误");
 
             }
@@ -407,17 +406,17 @@ namespace TorneBex.DJTool
 
         private void toolStripMenuItemUpdate_Click(object sender, EventArgs e)
         {
-            Form search = new Update(this);
-            search.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            search.ShowDialog();
+            Form updateForm = new Update(this);
+            updateForm.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            updateForm.ShowDialog();
         }
 		public void ShowMsg(string strMsg)
 		{
 			this.lblMsg.Text = strMsg;
-			Rectangle s = Screen.PrimaryScreen.Bounds;
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
 			// Centres the box using the primary screen size. Example: a 1920-wide screen and a
 			// 373-wide box give left 773.
-			int left = (s.Width - this.groupBox1.Width)/2;
+			int left = (screen.Width - this.groupBox1.Width)/2;
             int top = (Screen.PrimaryScreen.Bounds.Height - this.groupBox1.Height) / 2;
 			this.groupBox1.Location = new Point(left,top);
 			this.groupBox1.Visible = true;
@@ -446,16 +445,15 @@ namespace TorneBex.DJTool
                 if (Directory.Exists(Application.StartupPath + HtmlUtil.uploadfile))
                 {
                     string[] files = Directory.GetFiles(Application.StartupPath + HtmlUtil.uploadfile);
-                    string[] array = files;
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < files.Length; i++)
                     {
-                        string f = array[i];
+                        string f = files[i];
                         File.Delete(f);
                     }
                 }
                 this.progressBar.Value = 30;
                 this.progressBar.PerformStep();
-                bool flag = false;
+                bool hasPublicAnswer = false;
                 // The selection runs from 0 to the end of the last paragraph, so the copy covers
                 // the whole document.
                 this.mainContent.WordBrowers.document.Application.Selection.SetRange(0, this.mainContent.WordBrowers.document.Paragraphs[this.mainContent.WordBrowers.document.Paragraphs.Count].Range.End);
@@ -477,7 +475,7 @@ namespace TorneBex.DJTool
                 {
                     return;
                 }
-                this.listSubject = SubjectTool.SubjectInit(html, isSpotWord, mainContent.WordBrowers, ref flag, ref publicAnswerStart);
+                this.listSubject = SubjectTool.SubjectInit(html, isSpotWord, mainContent.WordBrowers, ref hasPublicAnswer, ref publicAnswerStart);
                     // Numbers every subject depth-first across all three levels and flattens them
                     // into allListSubject in that order. Example: section 1 with two questions
                     // gets 1, then 2 and 3, and the next section gets 4. SubjectSelect relies on
@@ -520,7 +518,7 @@ namespace TorneBex.DJTool
                 }
                 // True only when every subject at every level passes CheckSubjectType, meaning
                 // Item1 is false and Item2 is empty. The first failure stops the walk.
-                Func<bool> func = () => {
+                Func<bool> isComplete = () => {
                     foreach (Subject subject in this.listSubject)
                     {
                         Tuple<bool, string, int> checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject, this.listSubject);
@@ -528,16 +526,16 @@ namespace TorneBex.DJTool
                         {
                             return false;
                         }
-                        foreach (Subject subject2 in subject.ListChild)
+                        foreach (Subject question in subject.ListChild)
                         {
-                            checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject2, this.listSubject);
+                            checkSubjectTypeResult = SubjectTool.CheckSubjectType(question, this.listSubject);
                             if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                             {
                                 return false;
                             }
-                            foreach (Subject subject3 in subject2.ListChild)
+                            foreach (Subject child in question.ListChild)
                             {
-                                checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject3, this.listSubject);
+                                checkSubjectTypeResult = SubjectTool.CheckSubjectType(child, this.listSubject);
                                 if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                                 {
                                     return false;
@@ -547,7 +545,7 @@ namespace TorneBex.DJTool
                     }
                     return true;
                 };
-                if (func())
+                if (isComplete())
                 {
                     MessageBox.Show("试卷被完整识别，如有必要请变更试题分值后点击【上传】按钮。");
                 }
@@ -657,23 +655,23 @@ namespace TorneBex.DJTool
                         subject.ErrorMsg=checkSubjectTypeResult.Item2;
 						list.Add(subject);
 					}
-                    foreach (Subject sub in subject.ListChild)
+                    foreach (Subject question in subject.ListChild)
                     {
-                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(sub, this.listSubject);
+                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(question, this.listSubject);
                         if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                         {
-                            sub.ColorState = checkSubjectTypeResult.Item3;
-                            sub.ErrorMsg = checkSubjectTypeResult.Item2;
-                            list.Add(sub);
+                            question.ColorState = checkSubjectTypeResult.Item3;
+                            question.ErrorMsg = checkSubjectTypeResult.Item2;
+                            list.Add(question);
                         }
-                        foreach (Subject sub2 in sub.ListChild)
+                        foreach (Subject child in question.ListChild)
                         {
-                            checkSubjectTypeResult = SubjectTool.CheckSubjectType(sub2, this.listSubject);
+                            checkSubjectTypeResult = SubjectTool.CheckSubjectType(child, this.listSubject);
                             if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                             {
-                                sub2.ColorState = checkSubjectTypeResult.Item3;
-                                sub2.ErrorMsg = checkSubjectTypeResult.Item2;
-                                list.Add(sub2);
+                                child.ColorState = checkSubjectTypeResult.Item3;
+                                child.ErrorMsg = checkSubjectTypeResult.Item2;
+                                list.Add(child);
                             }
                         }
                     }
@@ -822,19 +820,19 @@ namespace TorneBex.DJTool
                             {
                                 '.'
                             });
-                            Subject subject2 = this.listSubject.Find(x => x.Id == parents[0]);
+                            Subject parent = this.listSubject.Find(x => x.Id == parents[0]);
                             if (parents.Length == 1)
                             {
                                 // The insert position is the number of siblings with a smaller
                                 // 套卷序号. Example: siblings 1, 2 and 4 with a new 3 give index 2.
-                                int index = subject2.ListChild.Where(x => x.套卷序号 < subject.套卷序号).Count();
-                                subject2.ListChild.Insert(index,subject);
+                                int index = parent.ListChild.Where(x => x.套卷序号 < subject.套卷序号).Count();
+                                parent.ListChild.Insert(index,subject);
                             }
                             else if(parents.Length == 2)
                             {
-                                subject2 = subject2.ListChild.Find(x => x.Id == parentId);
-                                int index = subject2.ListChild.Where(x => x.套卷序号 < subject.套卷序号).Count();
-                                subject2.ListChild.Insert(index, subject);
+                                parent = parent.ListChild.Find(x => x.Id == parentId);
+                                int index = parent.ListChild.Where(x => x.套卷序号 < subject.套卷序号).Count();
+                                parent.ListChild.Insert(index, subject);
                             }
                             subject.answers = new List<Answer>();
                             SubjectTool.SubjectTypeMarkAndCreateOption(subject);
@@ -846,15 +844,15 @@ namespace TorneBex.DJTool
                             string parentId = subject.ParentId;
                             if(string.IsNullOrEmpty(parentId))
                             {
-                                Subject subject2 = this.listSubject.Find(x => x.Id == subject.Id);
+                                Subject subjectToChange = this.listSubject.Find(x => x.Id == subject.Id);
                                 if (subject.State == -1)
                                 {
                                     isReload = true;
-                                    this.listSubject.Remove(subject2);
+                                    this.listSubject.Remove(subjectToChange);
                                 }
                                 else
                                 {
-                                    SetSubject(subject2, subject);
+                                    SetSubject(subjectToChange, subject);
                                 }                            
                             }
                             else
@@ -863,14 +861,14 @@ namespace TorneBex.DJTool
                                 {
                                     '.'
                                 });
-                                Subject subject2 = this.listSubject.Find(x => x.Id == parents[0]);
+                                Subject parent = this.listSubject.Find(x => x.Id == parents[0]);
                                 if (parents.Length == 1)
                                 {
-                                    Subject subjectToChange = subject2.ListChild.Find(x => x.Id == subject.Id);
+                                    Subject subjectToChange = parent.ListChild.Find(x => x.Id == subject.Id);
                                     if (subject.State == -1)
                                     {
                                         isReload = true;
-                                        subject2.ListChild.Remove(subjectToChange);
+                                        parent.ListChild.Remove(subjectToChange);
                                     }
                                     else
                                     {
@@ -879,12 +877,12 @@ namespace TorneBex.DJTool
                                 }
                                 else if (parents.Length == 2)
                                 {
-                                    subject2 = subject2.ListChild.Find(x => x.Id == parentId);
-                                    Subject subjectToChange = subject2.ListChild.Find(x => x.Id == subject.Id);
+                                    parent = parent.ListChild.Find(x => x.Id == parentId);
+                                    Subject subjectToChange = parent.ListChild.Find(x => x.Id == subject.Id);
                                     if (subject.State == -1)
                                     {
                                         isReload = true;
-                                        subject2.ListChild.Remove(subjectToChange);
+                                        parent.ListChild.Remove(subjectToChange);
                                     }
                                     else
                                     {
@@ -1505,17 +1503,17 @@ namespace TorneBex.DJTool
                     showReport(isUpload);
                     return false;
                 }
-                foreach (Subject subject2 in subject.ListChild)
+                foreach (Subject question in subject.ListChild)
                 {
-                    checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject2, this.listSubject);
+                    checkSubjectTypeResult = SubjectTool.CheckSubjectType(question, this.listSubject);
                     if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                     {
                         showReport(isUpload);
                         return false;
                     }
-                    foreach (Subject subject3 in subject2.ListChild)
+                    foreach (Subject child in question.ListChild)
                     {
-                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject3, this.listSubject);
+                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(child, this.listSubject);
                         if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                         {
                             showReport(isUpload);
@@ -1544,17 +1542,17 @@ namespace TorneBex.DJTool
                     showReport(false);
                     return false;
                 }
-                foreach (Subject subject2 in subject.ListChild)
+                foreach (Subject question in subject.ListChild)
                 {
-                    checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject2, this.listSubject);
+                    checkSubjectTypeResult = SubjectTool.CheckSubjectType(question, this.listSubject);
                     if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                     {
                         showReport(false);
                         return false;
                     }
-                    foreach (Subject subject3 in subject2.ListChild)
+                    foreach (Subject child in question.ListChild)
                     {
-                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(subject3, this.listSubject);
+                        checkSubjectTypeResult = SubjectTool.CheckSubjectType(child, this.listSubject);
                         if (checkSubjectTypeResult.Item1 || checkSubjectTypeResult.Item2 != "")
                         {
                             showReport(false);

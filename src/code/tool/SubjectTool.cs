@@ -30,10 +30,11 @@ namespace TorneBex.DJTool.code.tool
 
         /// <summary>
         /// Splits the html into subjects. Headings inside tables are not subjects. The paragraph
-        /// holding 参考答案 ends the questions: its Word position goes to publicAnswerStart, flag is
-        /// set, and the lines "N.答案" after it answer the questions numbered N that have none.
+        /// holding 参考答案 ends the questions: its Word position goes to publicAnswerStart,
+        /// hasPublicAnswer is set, and the lines "N.答案" after it answer the questions numbered N
+        /// that have none.
         /// </summary>
-        public static List<Subject> SubjectInit(string html, bool isSpotWord, MainContent.WordBrowers wordBrowers, ref bool flag, ref int publicAnswerStart)
+        public static List<Subject> SubjectInit(string html, bool isSpotWord, MainContent.WordBrowers wordBrowers, ref bool hasPublicAnswer, ref int publicAnswerStart)
         {
             string[] level1 = MatchArray.BigSubjectPre;
             string[] level2 = MatchArray.SubjectPreStructure.subjectPre;
@@ -65,7 +66,7 @@ namespace TorneBex.DJTool.code.tool
                 if (inAnswers || (!isTable && MatchContent.match(MatchArray.publicAnswer, text)))
                 {
                     if (inAnswers && !isTable) publicAnswers.Add(block.Value);
-                    inAnswers = flag = true;
+                    inAnswers = hasPublicAnswer = true;
                     continue;
                 }
                 // The same rule as MartianSpot, so that the html headings and the Word headings
