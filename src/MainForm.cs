@@ -193,9 +193,9 @@ namespace TorneBex.DJTool
 			// ComVisible attribute on the class is what allows that.
 			webBrowser.ObjectForScripting =this;
 
-            XmlDocument search = new XmlDocument();
-            search.Load(Application.StartupPath + "/SpotTemplate.xml");
-            XmlElement el = (XmlElement)search.SelectSingleNode("//Template[@text='通用规则']");
+            XmlDocument template = new XmlDocument();
+            template.Load(Application.StartupPath + "/SpotTemplate.xml");
+            XmlElement el = (XmlElement)template.SelectSingleNode("//Template[@text='通用规则']");
             if (el != null)
             {
                 string id = el.GetAttribute("id");
@@ -959,10 +959,9 @@ namespace TorneBex.DJTool
             }
             catch (Exception exp)
             {
-                string l = exp.Message;
                 this.log.Error("-------------------------------上传失败-------------------------------");
                 this.log.Error("方法名：buttonUpload_Click，时间：" + DateTime.Now.ToString());
-                this.log.Error(l);
+                this.log.Error(exp.Message);
                 MessageBox.Show("可能由于网络原因，试卷上传失败，请稍后再重新上传!", "提示");
             }
             this.groupBox1.Visible = false;
@@ -991,9 +990,9 @@ namespace TorneBex.DJTool
         private void UploadImages()
         {
             uploadimgsdic.Clear();
-            XmlDocument search = new XmlDocument();
-            search.Load(Application.StartupPath + "/LoginConfig.xml");
-            XmlNode uploadimgurl = search.SelectSingleNode("//uploadimgurl");
+            XmlDocument config = new XmlDocument();
+            config.Load(Application.StartupPath + "/LoginConfig.xml");
+            XmlNode uploadimgurl = config.SelectSingleNode("//uploadimgurl");
             string url = "";
             HttpHelper http = new HttpHelper();
             NameValueCollection value = new NameValueCollection();
@@ -1033,7 +1032,7 @@ namespace TorneBex.DJTool
                         }
                         // The file share of the bar is 90. Example: file 3 of 10 gives (3 / 10) *
                         // 90 = 27.
-                        float addvalue = (float)(i + 1) / (float)info.Length * 90;
+                        float addvalue = (float)(i + 1) / info.Length * 90;
                         this.progressBar.Value = (int)addvalue;
                     }
                     catch
@@ -1049,7 +1048,6 @@ namespace TorneBex.DJTool
                 this.log.Error("-------------------------------上传图片附件异常-------------------------------");
                 this.log.Error("方法名：UploadImages，时间：" + DateTime.Now.ToString());
                 this.log.Error(exp.Message);
-                string stringInfo = exp.Message;
             }
         }
         /// <summary>
@@ -1063,7 +1061,7 @@ namespace TorneBex.DJTool
            foreach (Subject item in subjectParent.ListChild)
            {
                item.subjecthtmlcontent = item.subjecthtmlcontent.Replace("<check>", "").Replace("</check>", "").Replace("<nocheck>", "").Replace("</nocheck>", "");
-               if (item.题目类型==(code.mode.Subject.SubjecttypeEnum.完形填空题))
+               if (item.题目类型==code.mode.Subject.SubjecttypeEnum.完形填空题)
                {
                    Regex re = new Regex(MatchArray.matchClozeTest);
                    int i = 0;
@@ -1085,7 +1083,7 @@ namespace TorneBex.DJTool
                    }
                    item.subjecthtmlcontent = item.subjecthtmlcontent.Replace("<p", "<div").Replace("</p>", "</div>");
                }
-               if (item.题目类型 == (code.mode.Subject.SubjecttypeEnum.填空题))
+               if (item.题目类型 == code.mode.Subject.SubjecttypeEnum.填空题)
                {
                    item.subjecthtmlcontent = item.subjecthtmlcontent.Replace("<p", "<div").Replace("</p>", "</div>");
                }
@@ -1094,7 +1092,7 @@ namespace TorneBex.DJTool
                subitem.subjectkinds = item.subjecttextcontent;
                string content = ReplaceImgNbsp(item.subjecthtmlcontent);
                content = Regex.Replace(content, @"^<pre[^>]*>([\s\S]+?)</pre>(.*)", "$1$2", RegexOptions.IgnoreCase);
-               subitem.subjecthtmlcontent = content; ;
+               subitem.subjecthtmlcontent = content;
                List<string> attlist = new List<string>();
                attlist.AddRange(HtmlUtil.imgSrcForName(ref subitem.subjecthtmlcontent, this.uploadimgsdic));
                subitem.subjecttextcontent = item.subjecttextcontent;
@@ -1108,8 +1106,7 @@ namespace TorneBex.DJTool
                if (item.answer != null && item.answer.subjecthtmlanswer!=null)
                {
                    item.answer.subjecthtmlanswer = ReplaceImgNbsp(item.answer.subjecthtmlanswer);
-                   string answerContent = item.answer.subjecthtmlanswer;
-                   subitem.answerhtmlcontent = answerContent;
+                   subitem.answerhtmlcontent = item.answer.subjecthtmlanswer;
 
                    attlist.AddRange(HtmlUtil.imgSrcForName(ref subitem.answerhtmlcontent, this.uploadimgsdic));
                    subitem.answertextcontent = item.answer.subjecttextanswer;
@@ -1165,7 +1162,7 @@ namespace TorneBex.DJTool
         /// </summary>
         private void SubjectTypeMarkAndCreateOption(ref SubjectItem subjectitem, int subjecttype)
         {
-            if ((subjecttype == Subject.SubjecttypeEnum.单选题.GetHashCode() || subjecttype == Subject.SubjecttypeEnum.多选题.GetHashCode()))
+            if (subjecttype == Subject.SubjecttypeEnum.单选题.GetHashCode() || subjecttype == Subject.SubjecttypeEnum.多选题.GetHashCode())
             {
                 subjectitem.subjecthtmlcontent = HtmlUtil.selectSubjectOptionMarkUpload(subjectitem.subjecthtmlcontent);
                 string strContext = subjectitem.subjecthtmlcontent;
@@ -1254,8 +1251,7 @@ namespace TorneBex.DJTool
         {
             if (subjectitem.answertextcontent != null)
             {
-                int num = i;
-                switch (num)
+                switch (i)
                 {
                     case 1:
                         {
@@ -1376,18 +1372,17 @@ namespace TorneBex.DJTool
 				paper.tag = this.testpaper.Tag;
 				paper.papername = this.testpaper.PaperName;
 				this.gPaper = paper;
-				string text = PaperSerializerXml(paper);
+				string paperXml = PaperSerializerXml(paper);
 				if (!onlyZip)
 				{
-					this.PostPaper(text);
+					this.PostPaper(paperXml);
 				}
 			}
 			catch (Exception ex)
 			{
-				string text3 = ex.Message;
 				this.log.Error("-------------------------------压缩并上传拆分后的题目-------------------------------");
 				this.log.Error("方法名：zipFileAndUpload，时间：" + DateTime.Now.ToString());
-				this.log.Error(text3);
+				this.log.Error(ex.Message);
 				MessageBox.Show("上传失败,请重新上传!", "错误");
 			}
 		}
@@ -1398,10 +1393,10 @@ namespace TorneBex.DJTool
         /// </summary>
         private void PostPaper(string paper)
         {
-            XmlDocument search = new XmlDocument();
-            search.Load(Application.StartupPath + "/LoginConfig.xml");
-            XmlNode access_token = search.SelectSingleNode("//access_token");
-            XmlNode refresh_token = search.SelectSingleNode("//refresh_token");
+            XmlDocument config = new XmlDocument();
+            config.Load(Application.StartupPath + "/LoginConfig.xml");
+            XmlNode access_token = config.SelectSingleNode("//access_token");
+            XmlNode refresh_token = config.SelectSingleNode("//refresh_token");
             if (string.IsNullOrEmpty(access_token.InnerText) || string.IsNullOrEmpty(refresh_token.InnerText))
             {
                 LoginForm frm = new LoginForm();
@@ -1411,16 +1406,16 @@ namespace TorneBex.DJTool
                 {
                     return;
                 }
-                search.Load(Application.StartupPath + "/LoginConfig.xml");
-                access_token = search.SelectSingleNode("//access_token");
-                refresh_token = search.SelectSingleNode("//refresh_token");
+                config.Load(Application.StartupPath + "/LoginConfig.xml");
+                access_token = config.SelectSingleNode("//access_token");
+                refresh_token = config.SelectSingleNode("//refresh_token");
             }
-            XmlNode address = search.SelectSingleNode("//address");
-            XmlNode account = search.SelectSingleNode("//account");
-            XmlNode password = search.SelectSingleNode("//password");
-            XmlNode token_type = search.SelectSingleNode("//token_type");
-            XmlNode openid = search.SelectSingleNode("//openid");
-            XmlNode urlNode = search.SelectSingleNode("//postpaper");
+            XmlNode address = config.SelectSingleNode("//address");
+            XmlNode account = config.SelectSingleNode("//account");
+            XmlNode password = config.SelectSingleNode("//password");
+            XmlNode token_type = config.SelectSingleNode("//token_type");
+            XmlNode openid = config.SelectSingleNode("//openid");
+            XmlNode urlNode = config.SelectSingleNode("//postpaper");
             HttpHelper http = new HttpHelper();
             NameValueCollection value = new NameValueCollection();
             value.Add("access_token", access_token.InnerText);
@@ -1570,10 +1565,10 @@ namespace TorneBex.DJTool
         /// </summary>
         public bool ShowPaperInfo()
         {
-            XmlDocument search = new XmlDocument();
-            search.Load(Application.StartupPath + "/LoginConfig.xml");
-            XmlNode access_token = search.SelectSingleNode("//access_token");
-            XmlNode refresh_token = search.SelectSingleNode("//refresh_token");
+            XmlDocument config = new XmlDocument();
+            config.Load(Application.StartupPath + "/LoginConfig.xml");
+            XmlNode access_token = config.SelectSingleNode("//access_token");
+            XmlNode refresh_token = config.SelectSingleNode("//refresh_token");
             if (string.IsNullOrEmpty(access_token.InnerText) || string.IsNullOrEmpty(refresh_token.InnerText))
             {
                 LoginForm frm = new LoginForm();
@@ -1750,10 +1745,10 @@ namespace TorneBex.DJTool
                 // Every subject after this one is shifted by the distance between the selection
                 // end and the next subject's recorded start. Example: a selection ending at 500
                 // with the next start at 480 shifts them by +20.
-                int g= orderEnd - subjectNext.rangestart;
+                int shift= orderEnd - subjectNext.rangestart;
                 allListSubject.Where(x => x.rangestart > currentItem.rangestart).ToList().ForEach(x =>
                    {
-                       x.rangestart = x.rangestart + g;
+                       x.rangestart = x.rangestart + shift;
                    });
             }
             this.ReloadSubject();

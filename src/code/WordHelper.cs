@@ -9,8 +9,6 @@ namespace TorneBex.DJTool.code
         /**打开文档**/
         public static _Document openDocument(string filename, bool visible)
         {
-                // Missing.Value fills the optional COM parameters with Word's defaults.
-                object _o = System.Reflection.Missing.Value;
                 // Each call starts a separate Word instance.
                 _Application _word = new ApplicationClass();
                 _word.Visible = visible; //display the word instance

@@ -211,19 +211,19 @@ namespace TorneBex.DJTool.forms
 
 
                 //成功请求，授权口令写入本地配置文件
-                XmlDocument csp = new XmlDocument();
-                csp.Load(Application.StartupPath + "/LoginConfig.xml");
-                XmlNode node_access_token = csp.SelectSingleNode("//access_token");
-                XmlNode node_refresh_token = csp.SelectSingleNode("//refresh_token");
-                XmlNode node_token_type = csp.SelectSingleNode("//token_type");
-                XmlNode node_openid = csp.SelectSingleNode("//openid");
+                XmlDocument xmlConfig = new XmlDocument();
+                xmlConfig.Load(Application.StartupPath + "/LoginConfig.xml");
+                XmlNode node_access_token = xmlConfig.SelectSingleNode("//access_token");
+                XmlNode node_refresh_token = xmlConfig.SelectSingleNode("//refresh_token");
+                XmlNode node_token_type = xmlConfig.SelectSingleNode("//token_type");
+                XmlNode node_openid = xmlConfig.SelectSingleNode("//openid");
                 node_access_token.InnerText = loginfo.access_token;
                 node_refresh_token.InnerText = loginfo.refresh_token;
                 node_token_type.InnerText = loginfo.token_type;
                 node_openid.InnerText = loginfo.openid;
                 // LoginJsonUserSetting reads the tokens back from this file rather than from
                 // loginfo, so this save must finish before the download thread starts.
-                csp.Save(Application.StartupPath + "/LoginConfig.xml");
+                xmlConfig.Save(Application.StartupPath + "/LoginConfig.xml");
 
                 return true; //成功请求，返回true
             }

@@ -9,15 +9,15 @@ namespace TorneBex.DJTool.code.tool
     {
         public object SwapClipboardFormattedData(string format, object data)
         {
-            object obj2 = null;
+            object previous = null;
             // Replaces only when the format is already present; otherwise the clipboard is left as
             // is and null is returned.
             if (Clipboard.ContainsData(format))
             {
-                obj2 = Clipboard.GetData(format);
+                previous = Clipboard.GetData(format);
                 Clipboard.SetData(format, data);
             }
-            return obj2;
+            return previous;
         }
         //清空剪裁板
         public static void Clear()
