@@ -1167,7 +1167,7 @@ namespace TorneBex.DJTool
                 subjectitem.subjecthtmlcontent = HtmlUtil.selectSubjectOptionMarkUpload(subjectitem.subjecthtmlcontent);
                 string strContext = subjectitem.subjecthtmlcontent;
                 bool isanswer = false;
-                string[] li = Regex.Split(strContext, "<tornebex type=selectoption></tornebex>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+                string[] li = Regex.Split(strContext, MatchArray.Select_Option, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
                 for (int i = 0; i < li.Length; i++)
                 {
                     // Part 0 is the stem, and part i is option i, counted from 1.
@@ -1191,7 +1191,7 @@ namespace TorneBex.DJTool
                 if (subjecttype == Subject.SubjecttypeEnum.填空题.GetHashCode())
                 {
                     subjectitem.subjecthtmlcontent = HtmlUtil.spacePlaceMarkUpLoad(subjectitem.subjecthtmlcontent);
-                    Regex re = new Regex("{#blank#}{#/blank#}");
+                    Regex re = new Regex(MatchArray.Space_Num);
                     int i = 0;
                     while (re.IsMatch(subjectitem.subjecthtmlcontent))
                     {

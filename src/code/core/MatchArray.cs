@@ -112,8 +112,7 @@ namespace TorneBex.DJTool.code.core
         /// </summary>
         private SubjectStructure InitSubjectStructure(XmlNode xmlnode)
         {
-            XmlNode node = xmlnode as XmlNode;
-            XmlNode subject = node.SelectSingleNode("subjectPre");
+            XmlNode subject = xmlnode.SelectSingleNode("subjectPre");
             string[] subjectPre = subject.InnerText.Split(new char[] { ',' });
 
             XmlElement elementnode = xmlnode as XmlElement;
@@ -121,7 +120,7 @@ namespace TorneBex.DJTool.code.core
             // throws.
             int subjectlevel = Convert.ToInt16(elementnode.GetAttribute("subjectlevel"));
 
-            XmlNode childsubject = node.SelectSingleNode("SubjectStructure");
+            XmlNode childsubject = xmlnode.SelectSingleNode("SubjectStructure");
             SubjectStructure childsubjectstructure = null;
             if (childsubject != null && !childsubject.InnerText.Equals(""))
             {
