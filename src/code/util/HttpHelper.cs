@@ -201,14 +201,14 @@ namespace TorneBex.DJTool.code.util
                 //发送请求头部消息  
                 //write()和read()带缓冲的。read以字节为单位处理 可替换readBytes()  
                 //先写入普通表单数据
-                int bytesRead2 = 0;
+                int formBytesRead = 0;
                 byte[] formBuffer = new byte[size];
                 ms.Position = 0L;
                 // Form fields go out before the file part, in the same order their lengths were
                 // counted.
-                while ((bytesRead2 = ms.Read(formBuffer, 0, formBuffer.Length)) != 0)
+                while ((formBytesRead = ms.Read(formBuffer, 0, formBuffer.Length)) != 0)
                 {
-                    postStream.Write(formBuffer, 0, bytesRead2);
+                    postStream.Write(formBuffer, 0, formBytesRead);
                 }
 
                 //将分隔符写入流数据  
@@ -344,7 +344,7 @@ namespace TorneBex.DJTool.code.util
 
             //读取所有
 
-            string returnHtml = sr.ReadToEnd().ToString();
+            string returnHtml = sr.ReadToEnd();
             sr.Close();
             response.Close();
 
