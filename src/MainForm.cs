@@ -174,10 +174,10 @@ namespace TorneBex.DJTool
         /// <summary>
         /// Overwrites the file on every call. The folder must already exist.
         /// </summary>
-        public static void WriteLog(string filename, string stream)
+        public static void WriteLog(string filename, string text)
         {
             StreamWriter sw = new StreamWriter(@"c:\log\" + filename, false, Encoding.GetEncoding("UTF-8"));
-            sw.Write(stream);
+            sw.Write(text);
             sw.Close();
         }
         private void MainForm_Load(object sender, EventArgs e)
@@ -297,10 +297,10 @@ namespace TorneBex.DJTool
             }
            
             this.mainContent.WordBrowers.document.Application.Selection.SetRange(start, end);
-            object p = WdGoToItem.wdGoToLine;
+            object goToLine = WdGoToItem.wdGoToLine;
             // GoTo moves the selection to bring the spot into view. SetRange is called again
             // afterwards so the subject's span ends up highlighted.
-            this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref p, ref missing, ref missing, ref missing);
+            this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref goToLine, ref missing, ref missing, ref missing);
             this.mainContent.WordBrowers.document.Application.Selection.SetRange(start, end);
             this.mainContent.WordBrowers.document.Application.Activate();
 		}
@@ -710,8 +710,8 @@ namespace TorneBex.DJTool
                     {
 						List<string> list = clsApp.AnswerTableToParagraph(item);
                         this.mainContent.WordBrowers.document.Application.Selection.SetRange(item.Range.Start, item.Range.End);
-						object iD = WdGoToItem.wdGoToLine;
-						this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref iD, ref missing, ref missing, ref missing);
+						object goToLine = WdGoToItem.wdGoToLine;
+						this.mainContent.WordBrowers.document.Application.Selection.GoTo(ref goToLine, ref missing, ref missing, ref missing);
                         this.mainContent.WordBrowers.document.Application.Selection.SetRange(item.Range.Start, item.Range.End);
 						// The table is deleted after its text is read, and the lines are inserted
 						// at the selection, which still sits where the table was.
